@@ -1,0 +1,49 @@
+using System;
+using System.Globalization;
+using System.Numerics;
+using System.Windows.Data;
+
+namespace ElviLor.Enc.Net.UI.Controls;
+
+/// <summary>
+/// Converts numbers to text and back to the type last seen in Convert, so one instance should serve
+/// one bound value.
+/// </summary>
+public class NumberBoxConverter : IValueConverter
+{
+    private Type _propertyType;
+    #region IValueConverter Members
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        // value must not be null. The type remembered here decides the parse target in
+        // ConvertBack.
+        _propertyType = value.GetType();
+        return value.ToString();
+    }
+    public object ConvertBack(object value, Type targetType,object parameter, CultureInfo culture)
+    {
+        var stringValue = (string)value;
+        // Empty text becomes "0", so clearing the box writes zero.
+        if (string.IsNullOrEmpty(stringValue) || stringValue == "")
+            stringValue = "0";
+
+        // Parse uses the current thread culture and throws on non-numeric or out-of-range text,
+        // e.g. "300" for byte. Types not listed come back as the original string.
+        return _propertyType switch
+        {
+            _ when _propertyType == typeof(byte) || _propertyType == typeof(byte?) => byte.Parse(stringValue) as object,
+            _ when _propertyType == typeof(sbyte) || _propertyType == typeof(sbyte?) => sbyte.Parse(stringValue) as object,
+            _ when _propertyType == typeof(short) || _propertyType == typeof(short?) => short.Parse(stringValue) as object,
+            _ when _propertyType == typeof(int) || _propertyType == typeof(int?) => int.Parse(stringValue) as object,
+            _ when _propertyType == typeof(long) || _propertyType == typeof(long?) => long.Parse(stringValue) as object,
+            _ when _propertyType == typeof(ushort) || _propertyType == typeof(ushort?) => ushort.Parse(stringValue) as object,
+            _ when _propertyType == typeof(uint) || _propertyType == typeof(uint?) => uint.Parse(stringValue) as object,
+            _ when _propertyType == typeof(ulong) || _propertyType == typeof(ulong?) => ulong.Parse(stringValue) as object,
+            _ when _propertyType == typeof(float) || _propertyType == typeof(float?) => float.Parse(stringValue) as object,
+            _ when _propertyType == typeof(decimal) || _propertyType == typeof(decimal?) => decimal.Parse(stringValue) as object,
+
+            _ => stringValue as object
+        };
+    }
+    #endregion
+}
