@@ -5,6 +5,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Reactive.Linq;
 using System.Threading;
 using System.Windows.Data;
 using System.Windows.Threading;
@@ -118,6 +119,24 @@ public partial class MonitoringViewModel : ObservableObject, IDisposable
         }
         
         return true;
+    }
+
+    /// <summary>
+    /// Follows the monitoring unit on the dispatcher until _cts is cancelled: each type's stats go
+    /// into Stats once, each message into Histories and each event into EventLogs.
+    /// </summary>
+    void InitializeMonitoring()
+    {
+        StatsCollectionView.Filter = OnFilterStatsCollection;
+
+        monitoringUnit.Stats.ObserveOn(DispatcherScheduler.Current).Subscribe(stats =>
+        {
+            if (!Stats.Contains(stats)) Stats.Add(stats);
+        }, _cts.Token);
+        monitoringUnit.Messages.ObserveOn(DispatcherScheduler.Current)
+            .Subscribe(message => Histories.Add(CreateHistoryLogEntry(message)), _cts.Token);
+        monitoringUnit.Events.ObserveOn(DispatcherScheduler.Current)
+            .Subscribe(eventLog => EventLogs.Add(CreateEventLogEntry(eventLog)), _cts.Token);
     }
 
     //PRIVATE

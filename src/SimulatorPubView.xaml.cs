@@ -96,7 +96,7 @@ public partial class SimulatorPubViewModel : ObservableObject, IDisposable
         // The view wraps the dictionary's value collection, so a brief added after this point
         // shows only once the view is refreshed.
         BriefCollectionView = CollectionViewSource.GetDefaultView(SimulationUnitBrief.Values);
-        BriefCollectionView.SortDescriptions.Add(new(nameof(SimulationUnitBrief.Name), ListSortDirection.Ascending));
+        BriefCollectionView.SortDescriptions.Add(new(nameof(Net.SimulationUnitBrief.Name), ListSortDirection.Ascending));
         // An empty or whitespace-only filter shows every brief; otherwise the name must contain
         // the text, ignoring case in the current culture.
         BriefCollectionView.Filter = obj => obj is SimulationUnitBrief brief && (string.IsNullOrWhiteSpace(FilterText) || brief.Name.IndexOf(FilterText, StringComparison.CurrentCultureIgnoreCase) >= 0);

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using ElviLor.Enc.Common;
-using ElviLor.Enc.Net.UI.Extensions;
 
 using System;
 using System.Collections;

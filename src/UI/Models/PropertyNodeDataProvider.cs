@@ -1,5 +1,3 @@
-using ElviLor.Enc.Net.Common.Extensions;
-
 using System;
 using System.Collections.Generic;
 using System.Linq;
