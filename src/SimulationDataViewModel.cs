@@ -23,7 +23,7 @@ public partial class SimulationDataViewModel : ObservableObject, IDisposable
     /// </summary>
     private static JsonSerializerOptions _defaultSerializerOptions = new()
     {
-        Converters = { new JsonStringEnumConverter() },
+        Converters = { new JsonStringEnumConverter(), new NumericArrayConverterFactory() },
     };
 
     [ObservableProperty]
@@ -54,18 +54,39 @@ public partial class SimulationDataViewModel : ObservableObject, IDisposable
     private Type? Type => Tree?.Type;
 
     /// <summary>
+    /// The top-level nodes of the current sample, built anew each time it is raised.
+    /// </summary>
+    public IEnumerable<TypeInspectionData> TypePath => TypeInspector.GetTypePath(Tree?.Source!).Values;
+
+    /// <summary>
+    /// The view binds the nodes once, so TypePath is raised again whenever the tree's sample is
+    /// replaced: an update, a JSON load or a binary load.
+    /// </summary>
+    partial void OnTreeChanged(IPropertyTree? value)
+    {
+        if (value != null)
+        {
+            value.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName == nameof(IPropertyTree.Source)) OnPropertyChanged(nameof(TypePath));
+            };
+        }
+        OnPropertyChanged(nameof(TypePath));
+    }
+
+    /// <summary>
     /// Returns an empty string when the tree produces no JSON, so callers can always write the
     /// result to a file.
     /// </summary>
     public async Task<string> CreateJsonData(JsonSerializerOptions? options = null)
     {
-        var result = await Tree.Save(options);
+        var result = await Tree.Save(options ?? _defaultSerializerOptions);
         return result ?? string.Empty;
     }
 
     public void LoadJsonData(string jsonString, JsonSerializerOptions? options = null)
     {
-        Tree.Load(jsonString, options);
+        Tree.Load(jsonString, options ?? _defaultSerializerOptions);
     }
 
     /// <summary>
@@ -110,18 +131,16 @@ public partial class SimulationDataViewModel : ObservableObject, IDisposable
     }
 
     /// <summary>
-    /// Reads through the dispatcher so the tree is updated on the UI thread.
+    /// Reads the sample before the player is disposed, then updates the tree on the UI thread
+    /// through the dispatcher.
     /// </summary>
     public async Task LoadBinary(string path)
     {
         var player = new BinaryPlayerSchema(path, Type, BinarySerializer as BinarySerializer);
         try
         {
-            ContainerProvider.Resolve<IDispatcherService>().Invoke(async () =>
-            {
-                var data = await player.ReadAsync();
-                UpdateSource(data);
-            });
+            var data = await player.ReadAsync();
+            ContainerProvider.Resolve<IDispatcherService>().Invoke(() => UpdateSource(data!));
         }
         finally
         {

@@ -95,7 +95,8 @@ namespace ElviLor.Enc.Net
                             IsPrimitive = elemType.CheckPrimitive(true),
                             PropertyType = elemType,
                             PropertyPath = currentPath,
-                            Indices = indices
+                            Indices = indices,
+                            Value = arr.GetValue(indices),
                         };
 
                         // For a nested array the path ends in ".[i]", so the lookup yields the
@@ -117,8 +118,7 @@ namespace ElviLor.Enc.Net
                         // leaves.
                         if (temp1.IsPrimitive == false)
                         {
-                            object? elemValue = arr.GetValue(indices);
-                            stack.Push((elemValue, currentPath));
+                            stack.Push((temp1.Value, currentPath));
                         }
                     }
                 }
@@ -144,6 +144,7 @@ namespace ElviLor.Enc.Net
                             IsPrimitive = isPrimitive,
                             PropertyType = memberType,
                             PropertyPath = memberPath,
+                            Value = member.GetValue(obj),
                         };
 
                         // Same parent lookup as for arrays. A member at the root is stored under
@@ -162,8 +163,7 @@ namespace ElviLor.Enc.Net
 
                         if (isPrimitive == false)
                         {
-                            object memberValue = member.GetValue(obj);
-                            stack.Push((memberValue, memberPath));
+                            stack.Push((temp2.Value, memberPath));
                         }
                     }
                 }

@@ -43,12 +43,12 @@ public partial class PropertyTree : ObservableObject, IPropertyTree, IDisposable
                     // by every later encode.
                     if (serializedObject == UnPooled.Empty)
                     {
-                        serializedObject = UnPooled.Buffer(binarySerializer.Size(source.GetType()));
+                        serializedObject = UnPooled.Buffer(binarySerializer.Size(sample.GetType()));
                     }
                     // Both indices go back to zero so each encode starts at the beginning of the
                     // reused buffer.
                     serializedObject.SetIndex(0, 0);
-                    Serializer?.EncodeDirect(source, serializedObject);
+                    Serializer?.EncodeDirect(sample, serializedObject);
                 }
             }
             return Task.CompletedTask;
@@ -79,6 +79,8 @@ public partial class PropertyTree : ObservableObject, IPropertyTree, IDisposable
     public void Update(object source)
     {
         Source = source;
+        OnPropertyChanged(nameof(Source));
+        sampleQueue.Enqueue(source);
         // The root is built only on the first call; later calls keep the same nodes and just
         // refresh them.
         if (_root == null)
