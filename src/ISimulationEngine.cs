@@ -29,7 +29,6 @@ public interface ISimulationEngine
 
 public enum ChannelType
 {
-    Dds,
     Udp,
     Tcp,
 }

@@ -61,7 +61,7 @@ public class EnumEditor : TypeEditor<ComboBox>
         base.SetControlProperties(propertyNode);
     }
 
-    protected virtual void ResolveValueBinding(IPropertyNode propertyNode)
+    protected override void ResolveValueBinding(IPropertyNode propertyNode)
     {
         var binding = new Binding(BindingPath)
         {

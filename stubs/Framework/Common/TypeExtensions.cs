@@ -53,7 +53,7 @@ public static class TypeExtensions
         var members = type.GetProperties(flags)
             .Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
             .Select(p => new PropertyMember(p));
-        return includeFields ? members.Concat(type.GetFields(flags).Select(f => new PropertyMember(f))) : members;
+        return includeFields ? members.Concat(type.GetFields(flags).Where(f => !f.IsSpecialName).Select(f => new PropertyMember(f))) : members;
     }
 
     /// <summary>
