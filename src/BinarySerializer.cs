@@ -33,13 +33,6 @@ public class BinarySerializer(int offset, bool littleEndian) : IBinarySerializer
 {
     const BindingFlags publicInstance = BindingFlags.Public | BindingFlags.Instance;
 
-    /// <summary>
-    /// The bytes reserved before each encoded sample.
-    /// </summary>
-    public int Offset { get; } = offset;
-
-    public bool IsLittleEndian { get; } = littleEndian;
-
     public bool Encode(object? sample, out byte[] buffer)
     {
         buffer = [];
@@ -59,7 +52,7 @@ public class BinarySerializer(int offset, bool littleEndian) : IBinarySerializer
 
     public void EncodeDirect(object sample, IByteBuffer buffer)
     {
-        buffer.WriteBytes(new byte[Offset]);
+        buffer.WriteBytes(new byte[offset]);
         Write(buffer, sample.GetType(), sample);
     }
 
@@ -68,11 +61,11 @@ public class BinarySerializer(int offset, bool littleEndian) : IBinarySerializer
     /// </summary>
     public object? Decode(Type type, IByteBuffer buffer)
     {
-        buffer.ReadBytes(Offset);
+        buffer.ReadBytes(offset);
         return Read(buffer, type);
     }
 
-    public int Size(Type type) => Offset + FixedSize(type);
+    public int Size(Type type) => offset + FixedSize(type);
 
     static IEnumerable<PropertyMember> Members(Type type) =>
         type.GetProperties(publicInstance).Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0)
@@ -212,7 +205,7 @@ public class BinarySerializer(int offset, bool littleEndian) : IBinarySerializer
             double f => BitConverter.GetBytes(f),
             _ => throw new NotSupportedException($"{value.GetType()} cannot be encoded."),
         };
-        if (BitConverter.IsLittleEndian != IsLittleEndian) Array.Reverse(bytes);
+        if (BitConverter.IsLittleEndian != littleEndian) Array.Reverse(bytes);
         buffer.WriteBytes(bytes);
     }
 
@@ -225,7 +218,7 @@ public class BinarySerializer(int offset, bool littleEndian) : IBinarySerializer
             return new decimal(parts);
         }
         var bytes = buffer.ReadBytes(PrimitiveSize(type)).ToArray();
-        if (BitConverter.IsLittleEndian != IsLittleEndian) Array.Reverse(bytes);
+        if (BitConverter.IsLittleEndian != littleEndian) Array.Reverse(bytes);
         return Type.GetTypeCode(type) switch
         {
             TypeCode.Boolean => bytes[0] != 0,

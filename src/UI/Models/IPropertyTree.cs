@@ -31,7 +31,7 @@ public interface IPropertyNode : IDisposable
     int Depth { get; }
     string ParentPath { get; }
     string PropertyPath { get; }
-    bool IsExpanded { get; set; }
+    bool IsExpanded { get; }
     void InitializeNode();
     void UpdateNodes(string criteria = "");
     void RefreshNode();

@@ -6,18 +6,11 @@ namespace ElviLor.Enc.Presentation.Utilities;
 
 public static class Json
 {
-    public static async Task<string> SerializeObjectAsync(object? value, JsonSerializerOptions? options = null)
-    {
-        using var stream = new MemoryStream();
-        await JsonSerializer.SerializeAsync(stream, value, value?.GetType() ?? typeof(object), options);
-        return System.Text.Encoding.UTF8.GetString(stream.ToArray());
-    }
+    public static Task<string> SerializeObjectAsync(object? value, JsonSerializerOptions? options = null)
+        => Task.FromResult(JsonSerializer.Serialize(value, value?.GetType() ?? typeof(object), options));
 
-    public static async Task<object?> DeserializeObjectAsync(string value, Type? type, JsonSerializerOptions? options = null)
-    {
-        using var stream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(value));
-        return await JsonSerializer.DeserializeAsync(stream, type ?? typeof(object), options);
-    }
+    public static Task<object?> DeserializeObjectAsync(string value, Type? type, JsonSerializerOptions? options = null)
+        => Task.FromResult(JsonSerializer.Deserialize(value, type ?? typeof(object), options));
 
     public static async Task<object?> LoadObjectAsync(string path, Type? type, JsonSerializerOptions? options = null)
     {
