@@ -33,6 +33,16 @@ public partial class App : Application
         ContainerProvider.Provider = container;
         await module.InitializeModule(container);
 
+        var settings = container.GetRequiredService<IRecorderSettingProvider>();
+        foreach (var unit in engine.RecordingUnits)
+        {
+            if (settings.GetSetting(unit)?.RecordingPath is { } path)
+            {
+                unit.RecordingPath = path;
+                unit.Update();
+            }
+        }
+
         Resources.MergedDictionaries.Add(new ResourceDictionary
         {
             Source = new Uri("pack://application:,,,/ElviLor.Enc.Net.Simulator;component/SimulatorResources.xaml"),
