@@ -115,8 +115,8 @@ namespace ElviLor.Enc.Net
                         }
 
                         // Only non-primitive elements are pushed, so primitive elements become
-                        // leaves.
-                        if (temp1.IsPrimitive == false)
+                        // leaves, and so does an element that refers back to an ancestor.
+                        if (temp1.IsPrimitive == false && !IsAncestorValue(temp1, sample))
                         {
                             stack.Push((temp1.Value, currentPath));
                         }
@@ -161,7 +161,7 @@ namespace ElviLor.Enc.Net
                             results[member.Name] = temp2;
                         }
 
-                        if (isPrimitive == false)
+                        if (isPrimitive == false && !IsAncestorValue(temp2, sample))
                         {
                             stack.Push((temp2.Value, memberPath));
                         }
@@ -170,6 +170,19 @@ namespace ElviLor.Enc.Net
             }
 
             return results;
+        }
+
+        /// <summary>
+        /// True when the node's value is the sample or one of its parents' values, so walking it
+        /// again would follow a reference cycle forever.
+        /// </summary>
+        static bool IsAncestorValue(TypeInspectionData data, object sample)
+        {
+            for (var parent = data.Parent; parent != null; parent = parent.Parent)
+            {
+                if (ReferenceEquals(parent.Value, data.Value)) return true;
+            }
+            return ReferenceEquals(sample, data.Value);
         }
         #endregion // GetTypePath
     }

@@ -4,19 +4,20 @@ using System.Text.Json.Serialization;
 namespace ElviLor.Enc.Net;
 
 /// <summary>
-/// This factory maps each supported element type, and its nullable form, to one concrete converter.
+/// This factory maps each supported element type to one concrete converter. An array of a nullable
+/// number type is left to the serializer's own array handling, which writes and reads null elements.
 /// </summary>
 public class NumericArrayConverterFactory() : JsonConverterFactory {
-    public override bool CanConvert(Type typeToConvert) => typeToConvert == typeof(byte[]) || typeToConvert == typeof(byte?[]) ||
-                                                           typeToConvert == typeof(short[]) || typeToConvert == typeof(short?[]) ||
-                                                           typeToConvert == typeof(ushort[]) || typeToConvert == typeof(ushort?[]) ||
-                                                           typeToConvert == typeof(int[]) || typeToConvert == typeof(int?[]) ||
-                                                           typeToConvert == typeof(uint[]) || typeToConvert == typeof(uint?[]) ||
-                                                           typeToConvert == typeof(long[]) || typeToConvert == typeof(long?[]) ||
-                                                           typeToConvert == typeof(ulong[]) || typeToConvert == typeof(ulong?[]) ||
-                                                           typeToConvert == typeof(float[]) || typeToConvert == typeof(float?[]) ||
-                                                           typeToConvert == typeof(double[]) || typeToConvert == typeof(double?[]) ||
-                                                           typeToConvert == typeof(decimal[]) || typeToConvert == typeof(decimal?[]);
+    public override bool CanConvert(Type typeToConvert) => typeToConvert == typeof(byte[]) ||
+                                                           typeToConvert == typeof(short[]) ||
+                                                           typeToConvert == typeof(ushort[]) ||
+                                                           typeToConvert == typeof(int[]) ||
+                                                           typeToConvert == typeof(uint[]) ||
+                                                           typeToConvert == typeof(long[]) ||
+                                                           typeToConvert == typeof(ulong[]) ||
+                                                           typeToConvert == typeof(float[]) ||
+                                                           typeToConvert == typeof(double[]) ||
+                                                           typeToConvert == typeof(decimal[]);
 
     /// <summary>
     /// The order of checks does not matter, because each branch matches distinct types.
@@ -86,10 +87,10 @@ public abstract class NumericArrayConverter<T> : JsonConverter<T[]> {
 
         writer.WriteStartArray();
         for (var i = 0; i < value.Length; i++) {
-            // Every element passes through decimal, so integers up to ulong are written exactly. A
-            // float or double outside decimal's range, or NaN or infinity, makes Convert.ToDecimal
-            // throw OverflowException, and the whole array write fails.
-            writer.WriteNumberValue(Convert.ToDecimal(value[i]));
+            // Every element is written as its own number type, so floats and doubles round-trip
+            // exactly. NaN or infinity is refused unless the options allow named literals, and the
+            // whole array write fails.
+            JsonSerializer.Serialize(writer, value[i], options);
         }
 
         writer.WriteEndArray();

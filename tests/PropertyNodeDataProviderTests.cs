@@ -48,6 +48,9 @@ public class PropertyNodeDataProviderTests
 
         Assert.Equal(["Items.[1]"], page.Data.Select(n => n.PropertyPath));
         Assert.Equal(page.Data.Count, provider.Count(request));
+
+        var elements = request.UpdatePage(1).UpdateLength(2).UpdateFilter(new CriteriaFilter { Criteria = "Items.[" });
+        Assert.Equal(["Items.[2]"], (await provider.Query(elements)).Data.Select(n => n.PropertyPath));
     }
 
     [Fact]

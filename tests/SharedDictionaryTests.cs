@@ -21,15 +21,16 @@ public class SharedDictionaryTests
     }
 
     [Fact]
-    public void IndexerSetValueIsNotSlicedAndRemoveTakesFromBoth()
+    public void IndexerSetAndRemoveChangeBothStores()
     {
         var dictionary = Filled();
         dictionary["e"] = 5;
+        dictionary["d"] = 40;
         Assert.Equal(5, dictionary["e"]);
-        Assert.DoesNotContain(5, dictionary.Slice(0, 10));
+        Assert.Equal([3, 1, 40, 2, 5], dictionary.Slice(0, 10));
 
         Assert.True(dictionary.Remove("a"));
         Assert.False(dictionary.ContainsKey("a"));
-        Assert.Equal([3, 4, 2], dictionary.Slice(0, 10));
+        Assert.Equal([3, 40, 2, 5], dictionary.Slice(0, 10));
     }
 }

@@ -37,6 +37,24 @@ public class TypeInspectorTests
         Assert.Empty(path["Id"].Converters);
     }
 
+    public class Link
+    {
+        public Link? Next { get; set; }
+    }
+
+    [Fact]
+    public async Task AReferenceBackToAnAncestorIsNotWalkedAgain()
+    {
+        var first = new Link();
+        first.Next = new Link { Next = first };
+
+        var path = await Task.Run(() => TypeInspector.GetTypePath(first)).WaitAsync(TimeSpan.FromSeconds(10));
+
+        var back = path["Next"].Childrens["Next"];
+        Assert.Same(first, back.Value);
+        Assert.Empty(back.Childrens);
+    }
+
     [Fact]
     public void NullSampleGivesNoNodes()
     {

@@ -13,13 +13,18 @@ namespace ElviLor.Enc.Net.UI
         private List<TValue> values = new List<TValue>();
         private Dictionary<TKey, TValue> keys = new Dictionary<TKey, TValue>();
         /// <summary>
-        /// The indexer setter writes only the dictionary, so a value set here never appears in
-        /// Slice.
+        /// Setting an existing key replaces the first equal value in the ordered list, as Remove
+        /// takes it; a new key is appended, as Add does.
         /// </summary>
         public TValue this[TKey key]
         {
             get => ((IDictionary<TKey, TValue>)keys)[key];
-            set => ((IDictionary<TKey, TValue>)keys)[key] = value;
+            set
+            {
+                if (keys.TryGetValue(key, out var old)) values[values.IndexOf(old)] = value;
+                else values.Add(value);
+                ((IDictionary<TKey, TValue>)keys)[key] = value;
+            }
         }
 
         /// <summary>
@@ -94,8 +99,9 @@ namespace ElviLor.Enc.Net.UI
 
         public bool Remove(KeyValuePair<TKey, TValue> item)
         {
-            values.Remove(item.Value);
-            return ((ICollection<KeyValuePair<TKey, TValue>>)keys).Remove(item);
+            var removed = ((ICollection<KeyValuePair<TKey, TValue>>)keys).Remove(item);
+            if (removed) values.Remove(item.Value);
+            return removed;
         }
 
         public bool TryGetValue(TKey key, [MaybeNullWhen(false)] out TValue value) => ((IDictionary<TKey, TValue>)keys).TryGetValue(key, out value);

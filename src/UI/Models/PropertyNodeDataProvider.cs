@@ -176,8 +176,7 @@ public class PropertyNodeDataProvider : IDataProvider<IPropertyNode>
                     {
                         if (dictionary.TryGetValue(path, out var children))
                         {
-                            // This branch returns every match in the bucket without Skip/Take.
-                            nodes.AddRange(children.Values.Where(v => request.Filter[v]));
+                            nodes.AddRange(children.Values.Where(v => request.Filter[v]).Skip(request.Start).Take(request.Length));
                         }
                         else
                         {
