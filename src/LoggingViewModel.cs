@@ -112,6 +112,7 @@ public partial class LoggingViewModel : ObservableObject, IDisposable
     {
         if (disposing)
         {
+            _cts.Cancel();
             _cts.Dispose();
             SelectedRecorder?.Dispose();
         }

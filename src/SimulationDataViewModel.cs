@@ -90,8 +90,8 @@ public partial class SimulationDataViewModel : ObservableObject, IDisposable
     }
 
     /// <summary>
-    /// Completes with 0 both after a successful write and when encoding fails; only an exception
-    /// thrown before the write starts faults the task.
+    /// Completes with 0 both after a successful write and when encoding fails; an exception thrown
+    /// before the write starts, or a failed write or flush, faults the task.
     /// </summary>
     public Task SaveBinary(string path)
     {
@@ -105,15 +105,15 @@ public partial class SimulationDataViewModel : ObservableObject, IDisposable
         {
             if (BinarySerializer.Encode(Tree.Source, out var buffer) == true)
             {
-                // Flush only follows a completed write; the stream is disposed in the last
-                // continuation whatever the outcome.
+                // Flush only follows a successful write; the stream is disposed in the last
+                // continuation whatever the outcome, and a fault is handed on to the caller.
                 stream.WriteAsync(buffer.AsMemory()).AsTask()
-                    .ContinueWith(v => v.IsCompleted ? stream.FlushAsync() : v)
+                    .ContinueWith(v => v.IsCompletedSuccessfully ? stream.FlushAsync() : v)
                     .Unwrap()
                     .ContinueWith(v =>
                     {
                         stream.Dispose();
-                        return tcs.TrySetResult(0);
+                        return v.IsFaulted ? tcs.TrySetException(v.Exception.InnerExceptions) : tcs.TrySetResult(0);
                     });
             }
             else

@@ -65,6 +65,7 @@ public partial class SimulatorPubViewModel : ObservableObject, IDisposable
     {
         if (disposing)
         {
+            _cts.Cancel();
             _cts.Dispose();
         }
     }
@@ -165,8 +166,9 @@ public partial class SimulatorPubViewModel : ObservableObject, IDisposable
         SimulationOn = unit.SimulationOn;
 
         ChannelTypes = unit.ChannelTypes;
-        // The last channel becomes the default, so an empty channel list throws here.
-        SelectedChannel = ChannelTypes[ChannelTypes.Count - 1];
+        // The last channel becomes the default; an empty channel list keeps the current one.
+        if (ChannelTypes.Count > 0)
+            SelectedChannel = ChannelTypes[ChannelTypes.Count - 1];
 
         InvalidateSampleScript(unit);
     }

@@ -15,8 +15,9 @@ public class NumberBoxConverter : IValueConverter
     #region IValueConverter Members
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        // value must not be null. The type remembered here decides the parse target in
-        // ConvertBack.
+        // The type remembered here decides the parse target in ConvertBack. A null value shows as
+        // empty text and keeps the type last seen.
+        if (value is null) return "";
         _propertyType = value.GetType();
         return value.ToString();
     }
@@ -40,6 +41,7 @@ public class NumberBoxConverter : IValueConverter
             _ when _propertyType == typeof(uint) || _propertyType == typeof(uint?) => uint.Parse(stringValue) as object,
             _ when _propertyType == typeof(ulong) || _propertyType == typeof(ulong?) => ulong.Parse(stringValue) as object,
             _ when _propertyType == typeof(float) || _propertyType == typeof(float?) => float.Parse(stringValue) as object,
+            _ when _propertyType == typeof(double) || _propertyType == typeof(double?) => double.Parse(stringValue) as object,
             _ when _propertyType == typeof(decimal) || _propertyType == typeof(decimal?) => decimal.Parse(stringValue) as object,
 
             _ => stringValue as object

@@ -10,7 +10,8 @@ public class NumericTypeConverter : IValueConverter
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
         // The source type seen here decides the type ConvertBack returns, so Convert must run
-        // before ConvertBack.
+        // before ConvertBack. A null value shows as empty and keeps the type last seen.
+        if (value is null) return null;
         _propertyType = value.GetType();
         return System.Convert.ToDouble(value);
     }

@@ -42,14 +42,9 @@ public class TreeListViewItem : TreeViewItem
     /// <param name="e"></param>
     protected override void OnExpanded(RoutedEventArgs e)
     {
-        // Returns before base.OnExpanded, so once child containers exist, no Expanded event is
-        // raised from here.
-        if (ItemContainerGenerator.Status == GeneratorStatus.ContainersGenerated)
-            return;
-
-        // Large child lists show a wait cursor while containers are generated, and OnMouseUp
-        // resets it.
-        if (Items.Count >= 1000)
+        // Large child lists whose containers are not generated yet show a wait cursor while they
+        // are, and OnMouseUp resets it. The Expanded event is raised either way.
+        if (ItemContainerGenerator.Status != GeneratorStatus.ContainersGenerated && Items.Count >= 1000)
             Cursor = Cursors.Wait;
 
         base.OnExpanded(e);

@@ -33,6 +33,12 @@ namespace ElviLor.Enc.Net.UI.Models
 
         readonly object _lock = new object();
 
+        /// <summary>
+        /// The lock that bound views read the collection under; a worker thread that changes it
+        /// takes the same lock.
+        /// </summary>
+        public object SyncLock => _lock;
+
         public AsyncObservableCollection()
         {
             _supressNotification = false;

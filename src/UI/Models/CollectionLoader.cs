@@ -75,9 +75,9 @@ namespace ElviLor.Enc.Net.UI.Models
             var collection = Collection;
             try
             {
-                // A non-empty criteria identical to the last completed load is skipped so repeated
-                // filter requests do not re-query.
-                if (request.Filter is ICriteriaFilter && !string.IsNullOrEmpty(((ICriteriaFilter)request.Filter).Criteria) && ((ICriteriaFilter)request.Filter).Criteria == lastCriteria)
+                // A non-empty criteria identical to the last completed load, for the same page, is
+                // skipped so repeated filter requests do not re-query.
+                if (request.Filter is ICriteriaFilter && !string.IsNullOrEmpty(((ICriteriaFilter)request.Filter).Criteria) && ((ICriteriaFilter)request.Filter).Criteria == lastCriteria && request == _request)
                     return;
 
                 isRequestDone = false;
@@ -91,9 +91,8 @@ namespace ElviLor.Enc.Net.UI.Models
                     return;
                 }
                 TotalCount = DataProvider.Count(request);
-                // Integer division: 250 items at page size 100 gives 2, dropping the partial last
-                // page.
-                PageCount = TotalCount / PageSize;
+                // Rounded up: 250 items at page size 100 gives 3, counting the partial last page.
+                PageCount = (TotalCount + PageSize - 1) / PageSize;
                 var p = await DataProvider.Query(request);
                 // A newer request may have cancelled this token while the query ran; its results
                 // are then dropped.
@@ -103,21 +102,31 @@ namespace ElviLor.Enc.Net.UI.Models
                 }
 
                 // The list is filled on a worker thread with notifications off, so the view sees a
-                // single Reset at the end.
+                // single Reset at the end. The fill holds the lock that bound views read under, and
+                // one whose request was cancelled while it waited leaves the newer list alone.
                 await Task.Run(() =>
                 {
-                    Items.SupressNotification = true;
-                    Items.Clear();
-                    for (var i = 0; i < p.Data.Count; i++)
+                    lock (Items.SyncLock)
                     {
                         if (token.IsCancellationRequested)
-                            break;
+                            return;
                         Items.SupressNotification = true;
-                        Items.Add(p.Data[i]);
-                        DataCount = i + 1;
+                        Items.Clear();
+                        for (var i = 0; i < p.Data.Count; i++)
+                        {
+                            if (token.IsCancellationRequested)
+                                break;
+                            Items.SupressNotification = true;
+                            Items.Add(p.Data[i]);
+                            DataCount = i + 1;
+                        }
+                        Items.SupressNotification = false;
                     }
-                    Items.SupressNotification = false;
                 }).ConfigureAwait(true);
+                if (token.IsCancellationRequested)
+                {
+                    return;
+                }
 
                 // The request and criteria are stored only after a full load, so an aborted load
                 // is retried next time.

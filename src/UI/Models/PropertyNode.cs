@@ -264,7 +264,7 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
 
     /// <summary>
     /// Registers this node, then recurses into every child before paging starts, so the whole
-    /// object graph is indexed up front.
+    /// object graph, up to any reference back to an ancestor, is indexed up front.
     /// </summary>
     public async void InitializeNode()
     {
@@ -300,6 +300,12 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
         // Registration has to come before child pages are loaded, because Query reads from the
         // provider's table.
         _dataProvider.AddNode(this);
+        // A value that an ancestor already holds is not walked again, so a reference cycle ends
+        // at this node, which then gets no children.
+        for (var ancestor = Parent; ancestor != null; ancestor = ancestor.Parent)
+        {
+            if (ReferenceEquals(ancestor.Source, Source)) return;
+        }
         foreach(var node in LoadChildren())
         {
             node.InitializeNode();
@@ -360,9 +366,9 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
     /// </summary>
     public async void UpdateNodes(string criteria="")
     {
-        // _dataLoader exists only for nodes with children; a call on a leaf would reach a null
-        // loader.
-        if (criteria == previousCriteria && _dataLoader.IsDataLoading)
+        // _dataLoader exists only for nodes with children, so a leaf or null-valued node has
+        // nothing to load.
+        if (_dataLoader is null || criteria == previousCriteria && _dataLoader.IsDataLoading)
         {
             return;
         }
