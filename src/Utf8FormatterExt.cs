@@ -23,43 +23,43 @@ public class NumericArrayConverterFactory() : JsonConverterFactory {
     /// The order of checks does not matter, because each branch matches distinct types.
     /// </summary>
     public override JsonConverter? CreateConverter(Type typeToConvert, JsonSerializerOptions options) {
-        if (typeToConvert == typeof(byte[]) || typeToConvert == typeof(byte?[])) {
+        if (typeToConvert == typeof(byte[])) {
             return new ByteArrayConverter();
         }
 
-        if (typeToConvert == typeof(short[]) || typeToConvert == typeof(short?[])) {
+        if (typeToConvert == typeof(short[])) {
             return new ShortArrayConverter();
         }
 
-        if (typeToConvert == typeof(ushort[]) || typeToConvert == typeof(ushort?[])) {
+        if (typeToConvert == typeof(ushort[])) {
             return new UShortArrayConverter();
         }
 
-        if (typeToConvert == typeof(int[]) || typeToConvert == typeof(int?[])) {
+        if (typeToConvert == typeof(int[])) {
             return new IntArrayConverter();
         }
 
-        if (typeToConvert == typeof(uint[]) || typeToConvert == typeof(uint?[])) {
+        if (typeToConvert == typeof(uint[])) {
             return new UIntArrayConverter();
         }
 
-        if (typeToConvert == typeof(long[]) || typeToConvert == typeof(long?[])) {
+        if (typeToConvert == typeof(long[])) {
             return new LongArrayConverter();
         }
 
-        if (typeToConvert == typeof(ulong[]) || typeToConvert == typeof(ulong?[])) {
+        if (typeToConvert == typeof(ulong[])) {
             return new ULongArrayConverter();
         }
 
-        if (typeToConvert == typeof(float[]) || typeToConvert == typeof(float?[])) {
+        if (typeToConvert == typeof(float[])) {
             return new SingleArrayConverter();
         }
 
-        if (typeToConvert == typeof(double[]) || typeToConvert == typeof(double?[])) {
+        if (typeToConvert == typeof(double[])) {
             return new DoubleArrayConverter();
         }
 
-        if (typeToConvert == typeof(decimal[]) || typeToConvert == typeof(decimal?[])) {
+        if (typeToConvert == typeof(decimal[])) {
             return new DecimalArrayConverter();
         }
 
