@@ -71,8 +71,7 @@ namespace ElviLor.Enc.Net
 
             while (stack.Count > 0)
             {
-                var temp = stack.Pop();
-                (var obj, var parentPath) = temp;
+                var (obj, parentPath) = stack.Pop();
 
                 // Null members and elements still get a node, but nothing below them is walked.
                 if (obj == null) continue;
@@ -89,7 +88,7 @@ namespace ElviLor.Enc.Net
                         string subscript = $"[{string.Join(",", indices)}]";
                         string currentPath = string.IsNullOrEmpty(parentPath) ? subscript : $"{parentPath}.{subscript}";
 
-                        TypeInspectionData temp1 = new TypeInspectionData
+                        TypeInspectionData elementData = new TypeInspectionData
                         {
                             TargetType = obj.GetType(),
                             IsPrimitive = elemType.CheckPrimitive(true),
@@ -106,19 +105,19 @@ namespace ElviLor.Enc.Net
 
                         if (parent != null && parent.Result && parent.Value != null)
                         {
-                            temp1.SetParent(parent.Value);
-                            parent.Value.Childrens[subscript] = temp1;
+                            elementData.SetParent(parent.Value);
+                            parent.Value.Childrens[subscript] = elementData;
                         }
                         else
                         {
-                            results[subscript] = temp1;
+                            results[subscript] = elementData;
                         }
 
                         // Only non-primitive elements are pushed, so primitive elements become
                         // leaves, and so does an element that refers back to an ancestor.
-                        if (temp1.IsPrimitive == false && !IsAncestorValue(temp1, sample))
+                        if (elementData.IsPrimitive == false && !IsAncestorValue(elementData, sample))
                         {
-                            stack.Push((temp1.Value, currentPath));
+                            stack.Push((elementData.Value, currentPath));
                         }
                     }
                 }
@@ -130,15 +129,14 @@ namespace ElviLor.Enc.Net
                     if (t.IsArray) t = t.GetElementType()!;
                     if (t == null) continue;
 
-                    foreach (var member in t.GetPropertyMembers(
-                        BindingFlags.Instance | BindingFlags.Public, true))
+                    foreach (var member in t.GetPropertyMembers(publicInstance, true))
                     {
                         Type memberType = member.GetActualType();
                         string memberPath = string.IsNullOrEmpty(parentPath) ? member.Name : $"{parentPath}.{member.Name}";
 
                         bool isPrimitive = memberType.CheckPrimitive(true);
 
-                        TypeInspectionData temp2 = new TypeInspectionData
+                        TypeInspectionData memberData = new TypeInspectionData
                         {
                             TargetType = obj.GetType(),
                             IsPrimitive = isPrimitive,
@@ -153,17 +151,17 @@ namespace ElviLor.Enc.Net
 
                         if (parent != null && parent.Result && parent.Value != null)
                         {
-                            temp2.SetParent(parent.Value);
-                            parent.Value.Childrens[member.Name] = temp2;
+                            memberData.SetParent(parent.Value);
+                            parent.Value.Childrens[member.Name] = memberData;
                         }
                         else
                         {
-                            results[member.Name] = temp2;
+                            results[member.Name] = memberData;
                         }
 
-                        if (isPrimitive == false && !IsAncestorValue(temp2, sample))
+                        if (isPrimitive == false && !IsAncestorValue(memberData, sample))
                         {
-                            stack.Push((temp2.Value, memberPath));
+                            stack.Push((memberData.Value, memberPath));
                         }
                     }
                 }
