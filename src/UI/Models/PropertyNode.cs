@@ -133,10 +133,8 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
             {
                 if(Root.Encoding is not null)
                 {
-                    var getTxt = txt;
-                    var bytes = Root.Encoding.GetBytes(getTxt);
-                    var result = GetValue?.Invoke();
-                    char[] target = (char[])result!;
+                    var bytes = Root.Encoding.GetBytes(txt);
+                    char[] target = (char[])GetValue?.Invoke()!;
                     // The array length never changes: extra input is cut off and the unused tail
                     // is padded with '\0'. For a 4-char array and "ab", the result is a, b, '\0',
                     // '\0'.
@@ -158,8 +156,7 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
                 else
                 {
                     var chars = txt.ToCharArray();
-                    var result = GetValue?.Invoke();
-                    char[] target = (char[])result!;
+                    char[] target = (char[])GetValue?.Invoke()!;
                     for (int i = 0; i < target.Length; i++)
                     {
                         if(i >= chars.Length)
@@ -206,8 +203,7 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
             if(PropertyType == typeof(char) && val is char v)
             {
                 // A char is shown as its numeric code so that it can be edited as a number.
-                short result = (short)v;
-                return result;
+                return (short)v;
             }
             return val;
         }
@@ -276,26 +272,26 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
         // Ranks above 4 get no recorded lengths.
         if(Source is Array array)                                
         {
-            int[] Length ;
+            int[] lengths;
             switch (array.Rank)
             {
                 case 1:
-                    Length = new int[1] { array.GetLength(0) };
+                    lengths = new int[1] { array.GetLength(0) };
                     break;
                 case 2:
-                    Length = new int[2] { array.GetLength(0), array.GetLength(1) };
+                    lengths = new int[2] { array.GetLength(0), array.GetLength(1) };
                     break;
                 case 3:
-                    Length = new int[3] { array.GetLength(0), array.GetLength(1), array.GetLength(2) };
+                    lengths = new int[3] { array.GetLength(0), array.GetLength(1), array.GetLength(2) };
                     break;
                 case 4:
-                    Length = new int[4] { array.GetLength(0), array.GetLength(1), array.GetLength(2), array.GetLength(3) };
+                    lengths = new int[4] { array.GetLength(0), array.GetLength(1), array.GetLength(2), array.GetLength(3) };
                     break;
                 default:
-                    Length = Array.Empty<int>();
+                    lengths = Array.Empty<int>();
                     break;
             }
-            Indices = Length;
+            Indices = lengths;
         }
         // Registration has to come before child pages are loaded, because Query reads from the
         // provider's table.
@@ -326,9 +322,7 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
         }
         if (Source is Array array)
         {
-            _ = PropertyType!.GetElementType().CheckPrimitive(true);
-            var indices = array.Indices();
-            foreach(var index in indices)
+            foreach(var index in array.Indices())
             {
                 string newProp = $"[{string.Join(',', index)}]";
                 var node = new PropertyNode(this,newProp,_dataProvider);
@@ -341,13 +335,9 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
         }
         else
         {
-            var info = PropertyType!.GetPropertyMembers(publicInstance,true);
-            foreach (var prop in info)
+            foreach (var prop in PropertyType!.GetPropertyMembers(publicInstance,true))
             {
-                var type = prop.GetActualType();
-                var name = prop.Name;
-                var notLastParent = type!.CheckPrimitive(true) && type.IsArray is false;
-                var node = new PropertyNode(this, name, _dataProvider);
+                var node = new PropertyNode(this, prop.Name, _dataProvider);
                 node.GetValue = () => prop.GetValue(Source);
                 node.SetValue = (value) => { prop.SetValue(Source, value); };
                 yield return node;
@@ -374,8 +364,8 @@ public partial class PropertyNode : ObservableObject, IPropertyNode
         }
         if(cts is not null)
         {
-            cts?.Cancel();
-            cts?.Dispose();
+            cts.Cancel();
+            cts.Dispose();
         }
         cts = new CancellationTokenSource();
         previousCriteria = criteria;
