@@ -72,12 +72,11 @@ namespace ElviLor.Enc.Net.UI.Models
 
         public async Task LoadPages(PageRequest<TItem> request, CancellationToken token = default)
         {
-            var collection = Collection;
             try
             {
                 // A non-empty criteria identical to the last completed load, for the same page, is
                 // skipped so repeated filter requests do not re-query.
-                if (request.Filter is ICriteriaFilter && !string.IsNullOrEmpty(((ICriteriaFilter)request.Filter).Criteria) && ((ICriteriaFilter)request.Filter).Criteria == lastCriteria && request == _request)
+                if (request.Filter is ICriteriaFilter criteriaFilter && !string.IsNullOrEmpty(criteriaFilter.Criteria) && criteriaFilter.Criteria == lastCriteria && request == _request)
                     return;
 
                 isRequestDone = false;
@@ -93,7 +92,7 @@ namespace ElviLor.Enc.Net.UI.Models
                 TotalCount = DataProvider.Count(request);
                 // Rounded up: 250 items at page size 100 gives 3, counting the partial last page.
                 PageCount = (TotalCount + PageSize - 1) / PageSize;
-                var p = await DataProvider.Query(request);
+                var page = await DataProvider.Query(request);
                 // A newer request may have cancelled this token while the query ran; its results
                 // are then dropped.
                 if (token.IsCancellationRequested)
@@ -112,12 +111,12 @@ namespace ElviLor.Enc.Net.UI.Models
                             return;
                         Items.SupressNotification = true;
                         Items.Clear();
-                        for (var i = 0; i < p.Data.Count; i++)
+                        for (var i = 0; i < page.Data.Count; i++)
                         {
                             if (token.IsCancellationRequested)
                                 break;
                             Items.SupressNotification = true;
-                            Items.Add(p.Data[i]);
+                            Items.Add(page.Data[i]);
                             DataCount = i + 1;
                         }
                         Items.SupressNotification = false;
@@ -181,35 +180,35 @@ namespace ElviLor.Enc.Net.UI.Models
         /// </summary>
         private async void ChangeOffset(int offset)
         {
-            var r = _request.UpdateOffset(offset);
+            var request = _request.UpdateOffset(offset);
             if (cancellation != null)
             {
                 cancellation.Cancel();
                 cancellation = new CancellationTokenSource();
             }
-            await LoadPages(r, cancellation.Token);
+            await LoadPages(request, cancellation.Token);
         }
 
         private async void ChangePage(int length)
         {
-            var r = _request.UpdateLength(length);
+            var request = _request.UpdateLength(length);
             if (cancellation != null)
             {
                 cancellation.Cancel();
                 cancellation = new CancellationTokenSource();
             }
-            await LoadPages(r, cancellation.Token);
+            await LoadPages(request, cancellation.Token);
         }
 
         private async void ChangeCurrentPage(int index)
         {
-            var r = _request.UpdatePage(index);
+            var request = _request.UpdatePage(index);
             if (cancellation != null)
             {
                 cancellation.Cancel();
                 cancellation = new CancellationTokenSource();
             }
-            await LoadPages(r, cancellation.Token);
+            await LoadPages(request, cancellation.Token);
         }
 
 

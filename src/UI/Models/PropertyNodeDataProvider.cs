@@ -39,17 +39,17 @@ public class PropertyNodeDataProvider : IDataProvider<IPropertyNode>
         {
             path = node.ParentPath;
         }
-        if(_nodeDict.TryGetValue(node.Depth, out var child) == false)
+        if(_nodeDict.TryGetValue(node.Depth, out var parents) == false)
         {
-            child = new Dictionary<string,Dictionary<string, IPropertyNode>>();
-            _nodeDict[node.Depth] = child;
+            parents = new Dictionary<string,Dictionary<string, IPropertyNode>>();
+            _nodeDict[node.Depth] = parents;
         }
-        if(child.TryGetValue(path, out var childEach) == false)
+        if(parents.TryGetValue(path, out var siblings) == false)
         {
-            childEach = new Dictionary<string, IPropertyNode>();
-            child[path] = childEach;
+            siblings = new Dictionary<string, IPropertyNode>();
+            parents[path] = siblings;
         }
-        childEach.TryAdd(node.Name, node);
+        siblings.TryAdd(node.Name, node);
     }
     static bool IsFoundProperty(IPropertyNode node, string propertyPath)
     {
@@ -79,10 +79,9 @@ public class PropertyNodeDataProvider : IDataProvider<IPropertyNode>
         }
         if(_nodeDict.TryGetValue(depth, out var children))
         {
-            if(children.TryGetValue(path, out var onlyOwnundDepth))
+            if(children.TryGetValue(path, out var siblings))
             {
-                var node = onlyOwnundDepth.Values.FirstOrDefault(v=>IsFoundProperty(v,propertyPath));
-                return node;
+                return siblings.Values.FirstOrDefault(v=>IsFoundProperty(v,propertyPath));
             }
             // If there is no exact parent bucket, every node at that depth is searched.
             return children.Values.SelectMany(v => v.Values.Where(p=>IsFoundProperty(p,propertyPath))).FirstOrDefault();
