@@ -62,12 +62,9 @@ public static class PropertyNodeTemplateFactory
                     Delay = 500,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
-                // Setting Path replaces the name given to the constructor, so this binding reads
-                // IsDataLoading.
-                pager.SetBinding(PagingControl.IsLoadingProperty, new Binding(nameof(loader.IsLoading))
+                pager.SetBinding(PagingControl.IsLoadingProperty, new Binding(nameof(loader.IsDataLoading))
                 {
                     Source = loader,
-                    Path = new PropertyPath("IsDataLoading"),
                     Mode = BindingMode.OneWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 });
@@ -90,11 +87,10 @@ public static class PropertyNodeTemplateFactory
         if (node is PropertyNode)
         {
 
-            var dataTemplate = new DataTemplate(node.PropertyType)
+            return new DataTemplate(node.PropertyType)
             {
                 VisualTree = CreatePaginationFactory(node)
             };
-            return dataTemplate;
         }
         else
         {
@@ -114,15 +110,12 @@ public static class PropertyNodeTemplateFactory
         {
             var factory = new FrameworkElementFactory(typeof(StackPanel));
             factory.SetValue(StackPanel.OrientationProperty, Orientation.Vertical);
-            var stack = new TextBoxEditor("StringValue").ResolveEditor(node);
-            factory.AppendChild(stack);
-            var pagingControl = CreatePaginationFactory(pNode);
-            factory.AppendChild(pagingControl);
-            var dataTemplate = new DataTemplate(node.PropertyType)
+            factory.AppendChild(new TextBoxEditor("StringValue").ResolveEditor(node));
+            factory.AppendChild(CreatePaginationFactory(pNode));
+            return new DataTemplate(node.PropertyType)
             {
                 VisualTree = factory
             };
-            return dataTemplate;
         }
         return EmptyEditor(node);
     }

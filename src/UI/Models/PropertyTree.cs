@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ElviLor.Enc.Net.Core;
+using ElviLor.Enc.Net.Utilities.Queue;
 using ElviLor.Enc.Presentation;
 using ElviLor.Enc.Presentation.Utilities;
 using System;
@@ -25,7 +26,7 @@ public partial class PropertyTree : ObservableObject, IPropertyTree, IDisposable
     private ISerializer? _serializer;
     public IByteBuffer SerializedObject => serializedObject;
     private IByteBuffer serializedObject;
-    private ElviLor.Enc.Net.Utilities.Queue.IAsyncBufferedQueue<object> sampleQueue = new ElviLor.Enc.Net.Utilities.Queue.AsyncBufferedQueue<object>();
+    private IAsyncBufferedQueue<object> sampleQueue = new AsyncBufferedQueue<object>();
     /// <summary>
     /// Each queued sample re-encodes the object into SerializedObject, but only when Serializer is
     /// an IBinarySerializer.
@@ -33,7 +34,7 @@ public partial class PropertyTree : ObservableObject, IPropertyTree, IDisposable
     public PropertyTree(object source)
     {
         serializedObject = UnPooled.Empty;
-        sampleQueue.AddHandler(new ElviLor.Enc.Net.Utilities.Queue.ActionHandler<object>("Serializer Handler", (sample) =>
+        sampleQueue.AddHandler(new ActionHandler<object>("Serializer Handler", (sample) =>
         {
             if (Serializer != null)
             {
@@ -57,8 +58,7 @@ public partial class PropertyTree : ObservableObject, IPropertyTree, IDisposable
     }
     public async Task<string> Save(JsonSerializerOptions? options = default)
     {
-        var value = await Json.SerializeObjectAsync(Source, options);
-        return value;
+        return await Json.SerializeObjectAsync(Source, options);
     }
     public async void Load(string value, JsonSerializerOptions? options = default)
     {
