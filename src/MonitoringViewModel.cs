@@ -139,31 +139,26 @@ public partial class MonitoringViewModel : ObservableObject, IDisposable
             .Subscribe(eventLog => EventLogs.Add(CreateEventLogEntry(eventLog)), _cts.Token);
     }
 
-    //PRIVATE
     LogEntry CreateHistoryLogEntry(IMonitoringMessage message)
     {
         // The index is the last entry's index plus one, so it restarts at 0 only after the history
         // is cleared.
-        LogEntry log = new LogEntry()
+        return new LogEntry()
         {
             Index = Histories.Count is 0 ? 0 : Histories[Histories.Count- 1].Index + 1,
             TimeStamp = message.TimeOffset,
             Message = $" {message.Channel.ToString().ToUpper()} {message.Pub} {message.Sub} {message.Type}"
         };
-
-        return log;
     }
 
     LogEntry CreateEventLogEntry(IMonitoringEvent eventLog)
     {
         // Event indices follow the same rule and restart at 0 after ClearEventLog.
-        LogEntry log = new LogEntry()
+        return new LogEntry()
         {
             Index = EventLogs.Count is 0 ? 0 : EventLogs[EventLogs.Count - 1].Index + 1,
             TimeStamp = eventLog.TimeOffset,
             Message = eventLog.Event
         };
-
-        return log;
     }
 }

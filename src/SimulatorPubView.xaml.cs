@@ -107,10 +107,10 @@ public partial class SimulatorPubViewModel : ObservableObject, IDisposable
         Context.Engine?.Pubs
             .Where(v => Context.IsRunning)
             .ObserveOn(DispatcherScheduler.Current)
-            .Subscribe(UpdateSimulateMessage, _cts.Token);
+            .Subscribe(UpdateSimulatedMessage, _cts.Token);
     }
 
-    private void UpdateSimulateMessage(ISimulatedMessage message)
+    private void UpdateSimulatedMessage(ISimulatedMessage message)
     {
         var item = UpdateMessageBrief(message);
         if (item == null)
@@ -221,8 +221,7 @@ public partial class SimulatorPubViewModel : ObservableObject, IDisposable
 
         // Needs a public parameterless constructor on the output type; this replaces the current
         // output with a fresh instance.
-        var sample = Activator.CreateInstance(unit.OutputType);
-        unit.Output = sample;
+        unit.Output = Activator.CreateInstance(unit.OutputType);
     }
     
     [RelayCommand]

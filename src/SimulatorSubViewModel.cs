@@ -171,22 +171,22 @@ public partial class SimulatorSubViewModel : ObservableObject
             
             // Data view models are created lazily and reused per (type, domain), so switching
             // selection back keeps the same instance.
-            if (!dataViewTable.TryGetValue(key, out var data))
+            if (!dataViewTable.TryGetValue(key, out var dataView))
             {
-                data = new SimulationDataViewModel() { IsReadOnly = true };
-                dataViewTable[key] = data;
+                dataView = new SimulationDataViewModel() { IsReadOnly = true };
+                dataViewTable[key] = dataView;
             }
-            data?.UpdateSource(sample);
+            dataView.UpdateSource(sample);
 
             // The same instance gets an explicit change notification so bindings re-read it after
             // its source was updated.
-            if (DataView == data)
+            if (DataView == dataView)
             {
                 OnPropertyChanged(nameof(DataView));
             }
             else
             {
-                DataView = data!;
+                DataView = dataView;
             }
            
         };
@@ -215,8 +215,7 @@ public partial class SimulatorSubViewModel : ObservableObject
         // view.
         var domain = typeUtil?.GetSendSW(sample) ?? 0;
 
-        var key = (type, domain);
-        InvalidateSampleScript(key, sample);
+        InvalidateSampleScript((type, domain), sample);
     }
 
     

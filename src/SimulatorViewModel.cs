@@ -34,14 +34,14 @@ public partial class SimulatorViewModel : ObservableObject
     [RelayCommand]
     private void ShowLoggingView()
     {
-        var s = ContainerProvider.Resolve<IDialogService>();
-        if (s != null)
+        var dialogService = ContainerProvider.Resolve<IDialogService>();
+        if (dialogService != null)
         {
             // The recording units are copied into an array when the dialog opens, so units added
             // later are not shown in it.
-            var logvm = new LoggingViewModel(Context.Engine.RecordingUnits.ToArray());
+            var loggingDialog = new LoggingViewModel(Context.Engine.RecordingUnits.ToArray());
 
-            _ = s.CreateDialog(logvm, new PopupOption()
+            _ = dialogService.CreateDialog(loggingDialog, new PopupOption()
             {
                 Width = 1200,
                 Height = 800,
@@ -59,19 +59,19 @@ public partial class SimulatorViewModel : ObservableObject
     [RelayCommand]
     private void ShowMonitoringView()
     {
-        var s = ContainerProvider.Resolve<IDialogService>();
-        if (s != null)
+        var dialogService = ContainerProvider.Resolve<IDialogService>();
+        if (dialogService != null)
         {
             // Without a registered monitoring unit the command does nothing and no dialog opens.
-            var mntrUnit = ContainerProvider.Resolve<IMonitoringUnit>();
-            if (mntrUnit == null)
+            var monitoringUnit = ContainerProvider.Resolve<IMonitoringUnit>();
+            if (monitoringUnit == null)
             {
                 return;
             }
 
-            var mtrvm = new MonitoringViewModel(mntrUnit);
+            var monitoringDialog = new MonitoringViewModel(monitoringUnit);
 
-            _ = s.CreateDialog(mtrvm, new PopupOption()
+            _ = dialogService.CreateDialog(monitoringDialog, new PopupOption()
             {
                 Width = 1200,
                 Height = 800,
