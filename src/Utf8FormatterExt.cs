@@ -7,7 +7,7 @@ namespace ElviLor.Enc.Net;
 /// This factory maps each supported element type to one concrete converter. An array of a nullable
 /// number type is left to the serializer's own array handling, which writes and reads null elements.
 /// </summary>
-public class NumericArrayConverterFactory() : JsonConverterFactory {
+public class NumericArrayConverterFactory : JsonConverterFactory {
     public override bool CanConvert(Type typeToConvert) => typeToConvert == typeof(byte[]) ||
                                                            typeToConvert == typeof(short[]) ||
                                                            typeToConvert == typeof(ushort[]) ||

@@ -2,7 +2,7 @@ using System.ComponentModel;
 
 namespace ElviLor.Enc.Net.UI;
 
-// Interafces -----------------------------------------------------------------
+// Interfaces -----------------------------------------------------------------
 
 public interface IPaginationSource
 {

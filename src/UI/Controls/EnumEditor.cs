@@ -10,7 +10,7 @@ using System.Windows.Data;
 namespace ElviLor.Enc.Net.UI.Controls;
 
 /// <summary>
-/// Enum형식을 Binding할수있는 ITyoeEditor Impl.
+/// Enum형식을 Binding할수있는 ITypeEditor Impl.
 /// </summary>
 public class EnumEditor : TypeEditor<ComboBox>
 {

@@ -32,19 +32,19 @@ public class NumberBoxConverter : IValueConverter
         // e.g. "300" for byte. Types not listed come back as the original string.
         return _propertyType switch
         {
-            _ when _propertyType == typeof(byte) || _propertyType == typeof(byte?) => byte.Parse(stringValue) as object,
-            _ when _propertyType == typeof(sbyte) || _propertyType == typeof(sbyte?) => sbyte.Parse(stringValue) as object,
-            _ when _propertyType == typeof(short) || _propertyType == typeof(short?) => short.Parse(stringValue) as object,
-            _ when _propertyType == typeof(int) || _propertyType == typeof(int?) => int.Parse(stringValue) as object,
-            _ when _propertyType == typeof(long) || _propertyType == typeof(long?) => long.Parse(stringValue) as object,
-            _ when _propertyType == typeof(ushort) || _propertyType == typeof(ushort?) => ushort.Parse(stringValue) as object,
-            _ when _propertyType == typeof(uint) || _propertyType == typeof(uint?) => uint.Parse(stringValue) as object,
-            _ when _propertyType == typeof(ulong) || _propertyType == typeof(ulong?) => ulong.Parse(stringValue) as object,
-            _ when _propertyType == typeof(float) || _propertyType == typeof(float?) => float.Parse(stringValue) as object,
-            _ when _propertyType == typeof(double) || _propertyType == typeof(double?) => double.Parse(stringValue) as object,
-            _ when _propertyType == typeof(decimal) || _propertyType == typeof(decimal?) => decimal.Parse(stringValue) as object,
+            _ when _propertyType == typeof(byte) || _propertyType == typeof(byte?) => byte.Parse(stringValue),
+            _ when _propertyType == typeof(sbyte) || _propertyType == typeof(sbyte?) => sbyte.Parse(stringValue),
+            _ when _propertyType == typeof(short) || _propertyType == typeof(short?) => short.Parse(stringValue),
+            _ when _propertyType == typeof(int) || _propertyType == typeof(int?) => int.Parse(stringValue),
+            _ when _propertyType == typeof(long) || _propertyType == typeof(long?) => long.Parse(stringValue),
+            _ when _propertyType == typeof(ushort) || _propertyType == typeof(ushort?) => ushort.Parse(stringValue),
+            _ when _propertyType == typeof(uint) || _propertyType == typeof(uint?) => uint.Parse(stringValue),
+            _ when _propertyType == typeof(ulong) || _propertyType == typeof(ulong?) => ulong.Parse(stringValue),
+            _ when _propertyType == typeof(float) || _propertyType == typeof(float?) => float.Parse(stringValue),
+            _ when _propertyType == typeof(double) || _propertyType == typeof(double?) => double.Parse(stringValue),
+            _ when _propertyType == typeof(decimal) || _propertyType == typeof(decimal?) => decimal.Parse(stringValue),
 
-            _ => stringValue as object
+            _ => stringValue
         };
     }
     #endregion

@@ -33,7 +33,7 @@ public class PropertyNodeSelector : DataTemplateSelector
         dataTemplateFactories.Add(typeof(Enum), PropertyNodeTemplateFactory.CreateDataTemplate(new EnumEditor("Value")));
         dataTemplateFactories.Add(typeof(Array), PropertyNodeTemplateFactory.CreateArrayPagination);
 
-        // numberic
+        // numeric
         foreach (var key in TypeExtensions.NumericTypes())
             dataTemplateFactories.Add(key, PropertyNodeTemplateFactory.CreateDataTemplate(new NumberBoxEditor("Value")));
     }

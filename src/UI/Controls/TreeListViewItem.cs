@@ -59,7 +59,6 @@ public class TreeListViewItem : TreeViewItem
 
     protected override AutomationPeer OnCreateAutomationPeer()
     {
-        var p = base.OnCreateAutomationPeer();
-        return p;
+        return base.OnCreateAutomationPeer();
     }
 }
